@@ -1,0 +1,91 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+using SidescanViewer;
+
+namespace ss_viewer_sharp
+{
+    /// <summary>
+    /// Draws the bottom pick on the main view's background for both sides. It runs only in the
+    /// layout where rows are pings.
+    /// </summary>
+    public class sidescan_draw_bottom
+    {
+        public static Color port_color = Color.Red;
+        public static Color starboard_color = Color.Green;
+
+        public static void draw_bottom_pick()
+        {
+            if ((sidescan_draw_image.main_bitmap == null) || (sidescan_misc.xtf_channel_view == 0))
+            {
+                return;
+            }
+
+            int old_port = 0;
+            int old_ping = 0;
+            int center_offset = sidescan_draw_image.main_bitmap.Width / 2;
+
+            Graphics gfx = Graphics.FromImage(sidescan_draw_image.sidescan_image_pbox.BackgroundImage);
+            Pen pen1 = new Pen(starboard_color);
+            Pen pen2 = new Pen(port_color);
+
+
+            // View pixels per bitmap pixel in each axis.
+            double pixel_to_pix_x = (double)sidescan_draw_image.sidescan_image_pbox.Width / (double)(sidescan_draw_image.zoom_box_x2 - sidescan_draw_image.zoom_box_x1);
+            double pixel_to_pix_y = (double)sidescan_draw_image.sidescan_image_pbox.Height / (double)(sidescan_draw_image.zoom_box_y2 - sidescan_draw_image.zoom_box_y1);
+
+
+            for (int y = sidescan_draw_image.zoom_box_y1; y < sidescan_draw_image.zoom_box_y2; y++)
+            {
+                // Rows run opposite to the pick array. With 500 pings displayed, row 0 reads entry
+                // 499.
+                int new_bottom_pick = sidescan_misc.bottom_pick_array[SidescanViewer.sidescan_info.pings_displayed - 1 - y];
+
+                // Each segment joins the previous row to this one, so the first row only seeds
+                // old_port and old_ping.
+                if (y > sidescan_draw_image.zoom_box_y1)
+                {
+                    // The pick is an offset from the centre column. Starboard is drawn at centre
+                    // plus pick and port is mirrored at centre minus pick.
+                    int new_port = new_bottom_pick + center_offset - sidescan_draw_image.zoom_box_x1;
+                    int old_port_offset = old_port + center_offset - sidescan_draw_image.zoom_box_x1;
+                    int new_ping = y - sidescan_draw_image.zoom_box_y1;
+                    int old_ping_offset = old_ping - sidescan_draw_image.zoom_box_y1;
+
+                    new_port = (int)(new_port * pixel_to_pix_x);
+                    old_port_offset = (int)(old_port_offset * pixel_to_pix_x);
+                    new_ping = (int)(new_ping * pixel_to_pix_y);
+                    old_ping_offset = (int)(old_ping_offset * pixel_to_pix_y);
+
+                    gfx.DrawLine(pen1,
+                        new Point(new_port, new_ping),
+                        new Point(old_port_offset, old_ping_offset));
+
+                    new_port = center_offset - new_bottom_pick - sidescan_draw_image.zoom_box_x1;
+                    old_port_offset = center_offset - old_port - sidescan_draw_image.zoom_box_x1;
+
+                    new_port = (int)(new_port * pixel_to_pix_x);
+                    old_port_offset = (int)(old_port_offset * pixel_to_pix_x);
+
+                    gfx.DrawLine(pen2,
+                        new Point(new_port, new_ping),
+                        new Point(old_port_offset, old_ping_offset));
+
+                }
+
+                old_port = new_bottom_pick;
+                old_ping = y;
+            }
+
+            pen1.Dispose();
+            pen2.Dispose();
+            gfx.Dispose();
+
+            // Called after the pick lines, so range lines and labels are drawn over them.
+            sidescan_draw_image.draw_range_lines();
+
+            sidescan_draw_image.sidescan_image_pbox.Invalidate(new Rectangle(0, 0, sidescan_draw_image.sidescan_image_pbox.Width, sidescan_draw_image.sidescan_image_pbox.Height));
+
+        }
+    }
+}
