@@ -592,10 +592,10 @@ namespace ss_viewer_sharp {
 
 			sidescan_draw_image.zoom_box_x1 = 0;
 			sidescan_draw_image.zoom_box_x2 = sidescan_draw_image.main_bitmap.Width;
-			sidescan_draw_image.zoom_box_y2 = sidescan_info.pings_displayed;
-			// When the picture box is shorter than the ping count, the zoom box covers the bottom
-			// rows. With 2000 pings and a height of 600, y1 is 1400.
-			if (sidescan_draw_image.sidescan_image_pbox.Height < sidescan_info.pings_displayed) {
+			sidescan_draw_image.zoom_box_y2 = sidescan_draw_image.main_bitmap.Height;
+			// When the picture box is shorter than the bitmap, the zoom box covers the bottom
+			// rows. With 2000 rows and a height of 600, y1 is 1400.
+			if (sidescan_draw_image.sidescan_image_pbox.Height < sidescan_draw_image.main_bitmap.Height) {
 				sidescan_draw_image.zoom_box_y1 = sidescan_draw_image.zoom_box_y2 - sidescan_draw_image.sidescan_image_pbox.Height;
 			}
 			else {
