@@ -402,6 +402,9 @@ namespace ss_viewer_sharp {
 			}
 
 			if (ping_cnt == 0) {
+				// The amplitude range starts afresh from this file's samples, on whichever side.
+				sidescan_info.amp_min = int.MaxValue;
+				sidescan_info.amp_max = int.MinValue;
 				sidescan_info.range_max = a;
 				sidescan_info.range_min = a;
 				sidescan_info.samples_max = samples_data*mult;
