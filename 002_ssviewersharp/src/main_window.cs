@@ -13,6 +13,8 @@ namespace ss_viewer_sharp
     {
         private ToolStripMenuItem invert_item = new ToolStripMenuItem("&Invert");
         private ToolStripMenuItem equalize_item = new ToolStripMenuItem("&Equalize");
+        private ToolStripMenuItem slant_item = new ToolStripMenuItem("&Slant Correct");
+        private ToolStripMenuItem beam_item = new ToolStripMenuItem("&Beam Correct");
         private const double gamma_step = 1.25;
 
         public main_window()
@@ -56,6 +58,7 @@ namespace ss_viewer_sharp
             file_menu.DropDownItems.Add(new ToolStripMenuItem("&Open...", null, open_click, Keys.Control | Keys.O));
             ToolStripMenuItem ping_menu = new ToolStripMenuItem("&Load Pings...");
             file_menu.DropDownItems.Add(ping_menu);
+            file_menu.DropDownItems.Add(new ToolStripMenuItem("&Calculate Beam Pattern", null, calculate_beam_click));
             file_menu.DropDownItems.Add(new ToolStripSeparator());
             file_menu.DropDownItems.Add(new ToolStripMenuItem("E&xit", null, delegate(object sender, EventArgs e) { Close(); }));
             menu_strip.Items.Add(file_menu);
@@ -98,6 +101,16 @@ namespace ss_viewer_sharp
             colour_menu.DropDownItems.Add(new ToolStripMenuItem("&Lighter", null, delegate(object sender, EventArgs e) { sidescan_drawing.ss_color_gamma *= gamma_step; remake_palette(); }, Keys.Control | Keys.L));
             colour_menu.DropDownItems.Add(new ToolStripMenuItem("&Darker", null, delegate(object sender, EventArgs e) { sidescan_drawing.ss_color_gamma /= gamma_step; remake_palette(); }, Keys.Control | Keys.D));
             menu_strip.Items.Add(colour_menu);
+
+            // Either correction applies from the next load, so a change reopens the open file.
+            ToolStripMenuItem options_menu = new ToolStripMenuItem("&Options");
+            slant_item.CheckOnClick = true;
+            slant_item.Click += delegate(object sender, EventArgs e) { reopen_file(); };
+            options_menu.DropDownItems.Add(slant_item);
+            beam_item.CheckOnClick = true;
+            beam_item.Click += delegate(object sender, EventArgs e) { reopen_file(); };
+            options_menu.DropDownItems.Add(beam_item);
+            menu_strip.Items.Add(options_menu);
 
             ToolStrip tool_strip = new ToolStrip();
             ToolStripButton ping_button = new ToolStripButton("Load Pings");
@@ -152,10 +165,29 @@ namespace ss_viewer_sharp
             open_dialog.Filter = "XTF files (*.xtf)|*.xtf|All files (*.*)|*.*";
             if (open_dialog.ShowDialog() == DialogResult.OK)
             {
-                sidescan_misc.handle_file_load(open_dialog.FileName, false, false);
-                invert_item.Checked = sidescan_drawing.ss_color_invert;
-                equalize_item.Checked = sidescan_drawing.ss_color_equalize;
+                load_file(open_dialog.FileName);
             }
+        }
+
+        private void load_file(string filename)
+        {
+            sidescan_misc.handle_file_load(filename, slant_item.Checked, beam_item.Checked);
+            invert_item.Checked = sidescan_drawing.ss_color_invert;
+            equalize_item.Checked = sidescan_drawing.ss_color_equalize;
+        }
+
+        private void reopen_file()
+        {
+            if (SidescanViewer.sidescan_info.filename != null) load_file(SidescanViewer.sidescan_info.filename);
+        }
+
+        /// <summary>
+        /// Writes the open file's .beam file beside it, for Beam Correct.
+        /// </summary>
+        private void calculate_beam_click(object sender, EventArgs e)
+        {
+            if (sidescan_draw_image.main_bitmap == null) return;
+            sidescan_misc.read_xtf_file(SidescanViewer.sidescan_info.filename, ss_defines.LOAD_BEAM, ss_defines.BEAM_BLOCK_PINGS);
         }
 
         private void remake_palette()

@@ -88,8 +88,8 @@ namespace ss_viewer_sharp
             double port_mean = Convert.ToDouble(port_max) / Convert.ToDouble(port_samples);
             double stbd_mean = Convert.ToDouble(stbd_max) / Convert.ToDouble(stbd_samples);
 
-            // Readers take words 1 and 2 as the ping pair and word 3 as the bin count.
-            sw.WriteLine("#Ping {0} {1} {2} {3} {4}", ping_end, ping_start, num_bins, sidescan_info.amp_min, sidescan_info.amp_min);
+            // Readers take words 1 and 2 as the first and last ping and word 3 as the bin count.
+            sw.WriteLine("#Ping {0} {1} {2} {3} {4}", ping_start, ping_end, num_bins, sidescan_info.amp_min, sidescan_info.amp_min);
 
             for (int bc = 0; bc < num_bins; bc++)
             {
@@ -158,7 +158,7 @@ namespace ss_viewer_sharp
             }
             catch
             {
-                MessageBox.Show("Cannot find beam file for " + filename + "\nRun \"Calculte Beam Pattern\" to create one." ,
+                MessageBox.Show("Cannot find beam file for " + filename + "\nRun \"Calculate Beam Pattern\" to create one." ,
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }

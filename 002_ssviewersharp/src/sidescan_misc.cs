@@ -262,6 +262,17 @@ namespace ss_viewer_sharp {
 			System.Collections.Generic.List<int>		ss_data_port = null;
 			System.Collections.Generic.List<int>		ss_data_starboard = null;
 
+			// LOAD_BEAM writes a gain set for each block of ping_beams pings; a data pass with
+			// beam correction reads them back, the block a ping is in and the next one.
+			StreamWriter	beam_writer = null;
+			StreamReader	beam_reader = null;
+			int				block_first = 0;
+			int				beam_start = 0, beam_stop = 0, next_start = 0, next_stop = 0, beam_bins = 0;
+			bool			have_next = false;
+			System.Collections.Generic.List<double>	beam_par = new System.Collections.Generic.List<double>();
+			System.Collections.Generic.List<double>	beam_next = new System.Collections.Generic.List<double>();
+			System.Collections.Generic.List<double>	beam_gain = new System.Collections.Generic.List<double>();
+
 			try {
 				sidescan_info.filename = filename;
 
@@ -299,6 +310,17 @@ namespace ss_viewer_sharp {
 						ss_data[i] = 0;
 					}
 					bottom_pick_array = new int[sidescan_info.pings_displayed];
+					if (sidescan_map.beam_correct) {
+						if (!sidescan_cal_beam.open_beam_file(filename, ref beam_reader)) {
+							br.Close();
+							return false;
+						}
+						read_beam_block(beam_reader, ref beam_start, ref beam_stop, ref beam_bins, ref beam_par);
+						have_next = read_beam_block(beam_reader, ref next_start, ref next_stop, ref beam_bins, ref beam_next);
+					}
+				}
+				if (do_flag == ss_defines.LOAD_BEAM) {
+					sidescan_cal_beam.init_beam_file(filename, ref beam_writer);
 				}
 				
 				// Progress runs over the file length in bytes and is advanced with the stream
@@ -346,6 +368,46 @@ namespace ss_viewer_sharp {
 								if (pingcount >= sidescan_draw_image.start_ping && 
 									pingcount < sidescan_draw_image.stop_ping) {
 
+									fish_altitude_to_pixel(xtf_ping_header.SensorPrimaryAltitude,
+												xtf_ping_channel_header.SlantRange, samples_out,
+												ref bottom_pick_array[pings]);
+									if (sidescan_map.beam_correct) {
+										while (have_next && pingcount > beam_stop) {
+											beam_start = next_start;
+											beam_stop = next_stop;
+											beam_par.Clear();
+											sidescan_cal_beam.copy_beam_par(beam_next, ref beam_par, beam_bins);
+											beam_next.Clear();
+											have_next = read_beam_block(beam_reader, ref next_start, ref next_stop, ref beam_bins, ref beam_next);
+										}
+										// From the block's own set at its start to the next block's set
+										// at that block's stop; the last block stands alone.
+										beam_gain.Clear();
+										if (have_next) {
+											sidescan_cal_beam.calc_average_beam_par(ref beam_gain, beam_next, beam_par, pingcount, beam_start, next_stop, beam_bins);
+										}
+										else {
+											sidescan_cal_beam.copy_beam_par(beam_par, ref beam_gain, beam_bins);
+										}
+										double altitude = xtf_ping_header.SensorPrimaryAltitude;
+										double sample_size = System.Math.Sqrt(xtf_ping_channel_header.SlantRange * xtf_ping_channel_header.SlantRange -
+													altitude * altitude) / samples_out;
+										if (ss_data_port.Count > 0) {
+											sidescan_cal_beam.apply_beam_calc(ref ss_data_port, true, beam_gain, ss_data_port.Count, sample_size, altitude, pingcount);
+										}
+										if (ss_data_starboard.Count > 0) {
+											sidescan_cal_beam.apply_beam_calc(ref ss_data_starboard, false, beam_gain, ss_data_starboard.Count, sample_size, altitude, pingcount);
+										}
+									}
+									// The bottom pick is where the ground starts in each side's samples.
+									if (sidescan_map.slant_correct) {
+										if (ss_data_port.Count > 0) {
+											slant_correct.apply_slant_channel(true, bottom_pick_array[pings], ss_data_port.Count, ref ss_data_port);
+										}
+										if (ss_data_starboard.Count > 0) {
+											slant_correct.apply_slant_channel(false, bottom_pick_array[pings], ss_data_starboard.Count, ref ss_data_starboard);
+										}
+									}
 									if (xtf_channel_view == ss_defines.XTF_SSPLOT) {
 										fill_byte_array(ref ss_data, pings, samples_out, ss_data_port, ss_data_starboard);
 									}
@@ -354,10 +416,14 @@ namespace ss_viewer_sharp {
 										// width is twice the channel's samples.
 										fill_byte_array(ref ss_data, pings, samples_out*2, ss_data_port, ss_data_starboard);
 									}
-									fish_altitude_to_pixel(xtf_ping_header.SensorPrimaryAltitude,
-												xtf_ping_channel_header.SlantRange, samples_out,
-												ref bottom_pick_array[pings]);
 									pings++;
+								}
+							}
+							if (do_flag == ss_defines.LOAD_BEAM) {
+								sidescan_cal_beam.stack_amplitudes(ss_data_port, ss_data_starboard, samples_out);
+								if (pingcount + 1 - block_first == ping_beams) {
+									sidescan_cal_beam.compute_beam_pattern(0.0, block_first, pingcount, beam_writer);
+									block_first = pingcount + 1;
 								}
 							}
 							pingcount++;
@@ -367,6 +433,16 @@ namespace ss_viewer_sharp {
 				}
 				br.Close();
 				sidescan_show_progress.end_progress();
+				if (do_flag == ss_defines.LOAD_BEAM) {
+					// The last block may be shorter than ping_beams.
+					if (pingcount > block_first) {
+						sidescan_cal_beam.compute_beam_pattern(0.0, block_first, pingcount - 1, beam_writer);
+					}
+					beam_writer.Close();
+				}
+				if (beam_reader != null) {
+					beam_reader.Close();
+				}
 
 				if (do_flag == ss_defines.LOAD_DATA || do_flag == ss_defines.LOAD_PINGS ) {
 					sidescan_draw_image.create_bitmap_data(ss_data, pings, samples_out);
@@ -546,8 +622,22 @@ namespace ss_viewer_sharp {
 			sidescan_draw_image.sidescan_image_pbox.Cursor = Cursors.Default;
 		}
 
+		/// <summary>
+		/// Reads the next block's header and gain set from a .beam file, false at its end.
+		/// </summary>
+		static bool read_beam_block(StreamReader rd, ref int start_ping, ref int stop_ping, ref int tot_bins,
+				ref System.Collections.Generic.List<double> par) {
+			if (rd.Peek() == -1) return false;
+			sidescan_cal_beam.read_beam_par_info(rd, ref start_ping, ref stop_ping, ref tot_bins);
+			sidescan_cal_beam.read_beam_par(rd, tot_bins, ref par);
+			return true;
+		}
+
 		//--------OPEN SAVED USER FILE-------------------------------------------------------------
 		public static bool handle_file_load(string filename, bool do_slant, bool do_beam) {
+			// The data passes, a Load Pings reload among them, correct as these flags say.
+			sidescan_map.slant_correct = do_slant;
+			sidescan_map.beam_correct = do_beam;
 			// The stats pass must run first, because it sizes the bitmap and the buffer the data
 			// pass fills. A failed stats pass resets the display again.
 			init_sidescan_info();

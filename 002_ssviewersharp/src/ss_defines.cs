@@ -12,6 +12,10 @@ namespace ss_viewer_sharp
         public const byte LOAD_DATA = 2;
         public const byte LOAD_TIME_MAP = 3;
         public const byte LOAD_PINGS = 4;
+        public const byte LOAD_BEAM = 5;
+
+        // Pings stacked into each gain set of a .beam file.
+        public const int BEAM_BLOCK_PINGS = 100;
 
         // XTF_SSPLOT is the single sidescan channel, laid out pings wide; the other views hold
         // port and starboard side by side, one ping a row.
