@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using ss_viewer_sharp;
 using SidescanViewer;
 using Xunit;
@@ -31,6 +32,22 @@ namespace tests
                 max = Math.Max(max, v);
             }
             return max - min;
+        }
+
+        // Writes the stacked sums as one block of gains and reads it back; header gets the
+        // block's first ping, last ping and bin count.
+        static List<double> block_gains(int ping_start, int ping_end, int[] header)
+        {
+            MemoryStream memory = new MemoryStream();
+            StreamWriter sw = new StreamWriter(memory);
+            sidescan_cal_beam.compute_beam_pattern(0.0, ping_start, ping_end, sw);
+            sw.Flush();
+            memory.Position = 0;
+            StreamReader rd = new StreamReader(memory);
+            List<double> gains = new List<double>();
+            sidescan_cal_beam.read_beam_par_info(rd, ref header[0], ref header[1], ref header[2]);
+            sidescan_cal_beam.read_beam_par(rd, header[2], ref gains);
+            return gains;
         }
 
         [Fact]
@@ -102,18 +119,9 @@ namespace tests
                 stbd.Add(i == 10 ? 160 : 80);
             }
             sidescan_cal_beam.stack_amplitudes(port, stbd, 20);
-            MemoryStream memory = new MemoryStream();
-            StreamWriter sw = new StreamWriter(memory);
-            sidescan_cal_beam.compute_beam_pattern(0.0, 5, 9, sw);
-            sw.Flush();
-            memory.Position = 0;
-
-            int start = 0, stop = 0, bins = 0;
-            List<double> gains = new List<double>();
-            StreamReader rd = new StreamReader(memory);
-            sidescan_cal_beam.read_beam_par_info(rd, ref start, ref stop, ref bins);
-            sidescan_cal_beam.read_beam_par(rd, bins, ref gains);
-            Assert.Equal(new[] { 5, 9, 360 }, new[] { start, stop, bins });
+            int[] header = new int[3];
+            List<double> gains = block_gains(5, 9, header);
+            Assert.Equal(new[] { 5, 9, 360 }, header);
             // Each side's mean of bin averages is 84: port 45 degrees is bin 90, starboard bin 270.
             Assert.Equal(0.525, gains[90], 6);
             Assert.Equal(0.525, gains[270], 6);
@@ -125,6 +133,37 @@ namespace tests
             List<double> average = new List<double>();
             sidescan_cal_beam.calc_average_beam_par(ref average, new List<double> { 2, 1, 3 }, new List<double> { 4, 5, 1 }, 150, 100, 200, 3);
             Assert.Equal(new List<double> { 3, 5, 3 }, average);
+
+            // With the sonar just above the floor, the far starboard samples, near 90 degrees,
+            // still fall in the last bin.
+            xtf_ping_header.SensorPrimaryAltitude = 0.1f;
+            xtf_ping_channel_header.SlantRange = 100;
+            List<int> side = new List<int>();
+            for (int i = 0; i < 100; i++) side.Add(50 + i);
+            sidescan_cal_beam.stack_amplitudes(side, side, 100);
+            Assert.True(block_gains(0, 0, header)[359] < 1.0);
+        }
+
+        [Fact]
+        public void beam_file_blocks_apply_to_their_pings()
+        {
+            // Three blocks of 100 pings whose gains are 2, 3 and 4 across the swath.
+            StringBuilder text = new StringBuilder();
+            for (int block = 0; block < 3; block++)
+            {
+                text.AppendLine("#Ping " + block * 100 + " " + (block * 100 + 99) + " 360 0 0");
+                for (int bc = 0; bc < 360; bc++) text.AppendLine(bc + " " + (block + 2));
+            }
+            StreamReader rd = new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes(text.ToString())));
+            foreach (int[] ping_gain in new[] { new[] { 50, 2 }, new[] { 99, 2 }, new[] { 150, 3 }, new[] { 250, 4 } })
+            {
+                foreach (bool port in new[] { true, false })
+                {
+                    int[] data = { 100, 100 };
+                    sidescan_cal_beam.apply_beam_calc2(ref data, port, rd, 2, 1.0, 10.0, ping_gain[0]);
+                    Assert.Equal(new[] { 100 * ping_gain[1], 100 * ping_gain[1] }, data);
+                }
+            }
         }
 
         [Fact]
@@ -148,6 +187,14 @@ namespace tests
             int[] forward = row.ToArray();
             slant_correct.apply_slant_channel3(false, 60, 100, ref forward);
             Assert.Equal(new[] { 60, 60, 61 }, new[] { forward[0], forward[13], forward[14] });
+
+            // Port mirrors starboard, down to a bottom at sample 0.
+            int[] plus_port = row.ToArray();
+            slant_correct.apply_slant_channel2(true, 0, 100, ref plus_port);
+            Assert.Equal(row.ToArray(), plus_port);
+            int[] forward_port = row.ToArray();
+            slant_correct.apply_slant_channel3(true, 0, 100, ref forward_port);
+            Assert.Equal(new[] { 99, 99, 98 }, new[] { forward_port[99], forward_port[98], forward_port[97] });
 
             List<int> blank = new List<int>(row);
             slant_correct.apply_slant_channel5(true, 60, 100, ref blank);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using ss_viewer_sharp;
 using SidescanViewer;
@@ -55,6 +56,23 @@ namespace tests
             Assert.Equal(255, sidescan_draw_image.main_bitmap.GetPixel(24, 60).R);
             // The view covers the bitmap and no more.
             Assert.Equal(80, sidescan_draw_image.zoom_box_y2);
+        }
+
+        [Fact]
+        public void stats_pass_ranges_start_from_the_first_ping()
+        {
+            xtf_ping_header.Year = 2024;
+            xtf_ping_header.Month = 5;
+            xtf_ping_header.Day = 17;
+            sidescan_misc.xtf_channel_view = ss_defines.XTF_SSPLOT;
+
+            // The first ping's first sample seeds the amplitude range; a later, shorter ping
+            // lowers samples_min and leaves samples_max.
+            sidescan_misc.update_xtf_stats(0, 100, new List<int> { 30, 50, 40 }, new List<int> { 60 });
+            sidescan_misc.update_xtf_stats(1, 60, new List<int>(), new List<int> { 45 });
+
+            Assert.Equal(new[] { 30, 60, 60, 100 }, new[] { sidescan_info.amp_min, sidescan_info.amp_max,
+                                                           sidescan_info.samples_min, sidescan_info.samples_max });
         }
 
         [Fact]

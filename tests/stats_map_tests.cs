@@ -56,6 +56,12 @@ namespace tests
             Assert.False(sidescan_info.read_file_stats(Path.Combine(xtf_test_file.folder, "never_seen.xtf")));
             Assert.Equal(new[] { 0, 0, 1, 3 }, new[] { sidescan_info.pings, sidescan_info.amp_min, sidescan_info.amp_max, (int)sidescan_info.nav_units });
             Assert.Null(sidescan_info.filename);
+
+            // Stats with no name read back; stats that cannot be written say so.
+            string unnamed = Path.Combine(xtf_test_file.folder, "unnamed.xtf");
+            Assert.True(sidescan_info.write_file_stats(unnamed));
+            Assert.True(sidescan_info.read_file_stats(unnamed));
+            Assert.False(sidescan_info.write_file_stats(Path.Combine(xtf_test_file.folder, "no_such_folder", "survey.xtf")));
         }
 
         [Fact]
@@ -89,6 +95,13 @@ namespace tests
             short[,] read_back = new short[3, 2];
             Assert.True(sidescan_map.read_map_data(sidescan_map.array_filename, ref read_back));
             Assert.Equal(grid, read_back);
+
+            // A description written before its grid, naming no recording, reads back too.
+            string bare = Path.Combine(xtf_test_file.folder, "bare.xtf");
+            sidescan_map.xtf_name = sidescan_map.array_filename = null;
+            Assert.True(sidescan_map.write_sonar_map(bare, grid));
+            Assert.True(sidescan_map.read_sonar_map(bare));
+            Assert.Equal(new[] { 3, 2 }, new[] { sidescan_map.cols, sidescan_map.rows });
         }
     }
 }

@@ -54,12 +54,13 @@ namespace SidescanViewer
         
         private static bool read_sidescan_inf(string filename)
         {
+            XmlReader r = null;
             try
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.IgnoreWhitespace = true;
                 settings.IgnoreComments = true;
-                XmlReader r = XmlReader.Create(filename, settings);
+                r = XmlReader.Create(filename, settings);
                 // Sections are matched by name inside the loop, so their order in the file does
                 // not matter, and a missing section keeps its default. Child order inside a
                 // section does matter: ReadStartElement throws on any other element, and the whole
@@ -70,7 +71,7 @@ namespace SidescanViewer
                 {
                     if ((r.MoveToContent() == XmlNodeType.Element) && (r.Name == "file"))
                     {
-                        r.ReadToDescendant("name"); sidescan_info.filename = r.ReadString(); r.ReadEndElement();
+                        r.ReadToDescendant("name"); sidescan_info.filename = r.ReadElementString();
                         r.ReadStartElement("bytes_per_sample"); bytes_per_sample = System.Convert.ToByte(r.ReadString()); r.ReadEndElement();
                         r.ReadStartElement("pings"); pings = System.Convert.ToInt32(r.ReadString()); r.ReadEndElement();
                          r.ReadStartElement("nav_units"); nav_units = System.Convert.ToByte(r.ReadString()); r.ReadEndElement();
@@ -118,7 +119,7 @@ namespace SidescanViewer
                 return true;
             }
             catch (Exception e)
-            { Console.WriteLine("DANA -- XML read failed with"+e.Message);  }
+            { Console.WriteLine("DANA -- XML read failed with"+e.Message); if (r != null) r.Close(); }
             return false;
         }
         /// <summary>
@@ -132,8 +133,7 @@ namespace SidescanViewer
             try
             {
                 remove_extension(filename, out inf_file); inf_file = inf_file + inf_file_extension;
-                write_sidescan_inf(inf_file);
-                return true;
+                return write_sidescan_inf(inf_file);
                 
             }
             catch (Exception e)
@@ -226,13 +226,14 @@ namespace SidescanViewer
 
         }
         /// <summary>
-        /// Cuts at the last '.' anywhere in the string; a name with no '.' is returned unchanged.
+        /// Cuts at the last '.' of the file name; a name with no '.' after its last folder
+        /// separator is returned unchanged.
         /// </summary>
         private static void remove_extension(string in_name, out string out_name)
         {
             ///assumes filename ends with extension
 
-            if (in_name.LastIndexOf('.') >= 0)
+            if (in_name.LastIndexOf('.') > in_name.LastIndexOfAny(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }))
             { out_name = in_name.Substring(0, in_name.LastIndexOf('.')); }
             else
             { out_name = in_name; }

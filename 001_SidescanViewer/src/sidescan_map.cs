@@ -50,20 +50,22 @@ namespace SidescanViewer
             String array_name = null;
             remove_extension( filename, ref array_name );
             array_name += ".arr";
-
+            BinaryWriter array_writer = null;
 
             try
             {
                 // first create the binary file
                 FileStream array_stream = new FileStream( array_name,
                                                           FileMode.Create, FileAccess.Write );
-                BinaryWriter array_writer = new BinaryWriter( array_stream );
+                array_writer = new BinaryWriter( array_stream );
 
 
                 // The grid is written row by row with the column index varying fastest, and
                 // map_data is indexed [col, row]; read_map_data must use the same order and
                 // indexing or the grid comes back transposed. rows and cols come from the static
                 // fields, not from map_data's bounds.
+                amp_max = short.MinValue;
+                amp_min = short.MaxValue;
                 for( int row = 0; row < rows; row++ )
                 {
                     for( int col = 0; col < cols; col++ )
@@ -71,20 +73,17 @@ namespace SidescanViewer
                         // write the map data -- both to make keep track of minimum and maximums
                         array_writer.Write( map_data[ col, row ] );
                         // Cells equal to null_val are still written to the file but are kept out
-                        // of the amplitude range, so a grid of only null cells leaves amp_max and
-                        // amp_min at whatever values they held before the call.
+                        // of the amplitude range, so a grid of only null cells leaves amp_max at
+                        // short.MinValue and amp_min at short.MaxValue.
                         if( map_data[ col, row ] != null_val )
                         {
-                            // The range only widens from the current amp_max and amp_min. With the
-                            // defaults of -1 and 255, a grid whose values all lie between 10 and
-                            // 200 records max 200 and min 10.
+                            // The range starts afresh for each grid: one whose values all lie
+                            // between 300 and 900 records max 900 and min 300.
                             if( map_data[ col, row ] > amp_max ) amp_max = map_data[ col, row ];
                             if( map_data[ col, row ] < amp_min ) amp_min = map_data[ col, row ];
                         }
                     }
                 }
-                // The writer is not closed on the error path, so a failed write can leave the .arr
-                // file open and partly written.
                 array_writer.Close();
                 // array_filename is set only after the whole grid is written, so write_map_data
                 // must finish before write_sonar_map if the .map file is to name the array file.
@@ -95,6 +94,8 @@ namespace SidescanViewer
             catch( Exception e )
             {
                 Console.WriteLine( "Error writing bin file" + e.Message );
+                // the close may fail as the write did, but it still lets go of the file
+                try { if( array_writer != null ) array_writer.Close(); } catch( IOException ) { }
                 return false;
             }
 
@@ -184,6 +185,7 @@ namespace SidescanViewer
         {
             // the xml file, that contains all mapping information about 
             // the file
+            XmlReader reader = null;
 
             try
             {
@@ -194,7 +196,7 @@ namespace SidescanViewer
                 settings.IgnoreComments = true;
 
 
-                XmlReader reader = XmlReader.Create( filename, settings );
+                reader = XmlReader.Create( filename, settings );
                 // Nodes before the root element are skipped; the loop then matches the "file" and
                 // "region" elements by name wherever they come inside it.
                 reader.ReadToDescendant( "Sidescan_Map" );
@@ -210,12 +212,11 @@ namespace SidescanViewer
                         // write_map_inf. Reordering, renaming or leaving out an element makes
                         // ReadStartElement throw, and the whole read fails.
                         reader.ReadToDescendant( "xtf_filename" );
-                        xtf_name = reader.ReadString();
-                        reader.ReadEndElement();
+                        // An unset name is written as an empty element, which ReadElementString
+                        // reads as "".
+                        xtf_name = reader.ReadElementString();
                         
-                        reader.ReadStartElement( "array_filename" );
-                        array_filename = reader.ReadString();
-                        reader.ReadEndElement();
+                        array_filename = reader.ReadElementString( "array_filename" );
 
                         reader.ReadStartElement( "slant_correct" );
                         // Values are parsed with Convert using the current culture, the same way
@@ -309,6 +310,7 @@ namespace SidescanViewer
             catch( Exception e )
             {
                 Console.WriteLine( "ALEX -- XML read failed with" + e.Message + "\n" + e.Source );
+                if( reader != null ) reader.Close();
                 return false;
             }
         }
@@ -428,13 +430,12 @@ namespace SidescanViewer
         }
 
         /// <summary>
-        /// Removes everything from the last '.' onward, even when that dot belongs to a directory
-        /// name. For example, "data.v2/run" becomes "data". A name with no dot is returned as it
-        /// is.
+        /// Removes everything from the last '.' of the file name onward. A dot that belongs to a
+        /// directory name is left, so "data.v2/run" stays as it is, as does a name with no dot.
         /// </summary>
         private static void remove_extension( String in_name, ref String out_name )
         {
-            if( in_name.LastIndexOf( '.' ) >= 0 )
+            if( in_name.LastIndexOf( '.' ) > in_name.LastIndexOfAny( new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar } ) )
             {
                 out_name = in_name.Substring( 0, in_name.LastIndexOf( '.' ) );
             }

@@ -40,26 +40,26 @@ namespace SidescanViewer
             {
 
                 out_index = samples - 1;
-                // Port runs mirrored: the distance from the sonar is samples − i, so the first
+                // Port runs mirrored: the distance from the sonar is samples − 1 − i, so the first
                 // sample handled sits at distance slant_pixel and fills from output samples − 1
                 // downward.
-                for (int i = samples - slant_pixel; i >= 0; i--)
+                for (int i = samples - 1 - slant_pixel; i >= 0; i--)
                 {
 
-                    res = Math.Sqrt((samples-i)*(double)(samples-i) - (slant_pixel * (double)slant_pixel));
+                    res = Math.Sqrt((samples-1-i)*(double)(samples-1-i) - (slant_pixel * (double)slant_pixel));
                     res = res * scale_ratio;
                     //make Int the upper length
 
                     test_samples = (Int32)Math.Ceiling(res);
-                    if (i == samples - slant_pixel)
+                    if (i == samples - 1 - slant_pixel)
                     {
                         sample_skip = test_samples;
                         last_data_value = data_before_corrections[i];
                     }
                     else
                     {
-                        // At i = 0 the distance is samples and the target reaches samples + 1, one
-                        // past the row, which is why out_index >= 0 is checked here.
+                        // At i = 0 the distance is samples − 1, as on starboard, so the target
+                        // stays at or below samples and the fill ends at output 0.
                         while (sample_skip < test_samples && out_index >= 0)
                         {
                             ss_data[out_index] = last_data_value;
@@ -261,7 +261,7 @@ namespace SidescanViewer
                     res = Math.Sqrt(test_samples * (double)test_samples + slant_pixel * (double)slant_pixel);
                     test_samples = (Int32)(Math.Ceiling(scale_ratio * res));
                     if (test_samples > samples - 1) test_samples = samples - 1;
-                    ss_data[i] = data_before_corrections[samples - test_samples];
+                    ss_data[i] = data_before_corrections[samples - 1 - test_samples];
                 }
             }
             else

@@ -28,8 +28,9 @@ namespace ss_viewer_sharp
                 double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(samp_msh * Convert.ToDouble(samp) / xtf_ping_header.SensorPrimaryAltitude);
 
                 // Port maps 90 degrees to bin 0 and nadir to bin num_bins/2; for example, 45
-                // degrees gives (90-45)/0.5 = bin 90.
-                int bc = Convert.ToInt32((Convert.ToDouble(angle_max) - Convert.ToDouble(angle)) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
+                // degrees gives (90-45)/0.5 = bin 90. Bins are truncated, as apply_beam_calc
+                // takes them.
+                int bc = (int)((Convert.ToDouble(angle_max) - Convert.ToDouble(angle)) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
                 bin_sum[bc] += ss_data_port[smp];
                 bin_cnt[bc]++;
 
@@ -41,8 +42,9 @@ namespace ss_viewer_sharp
                 int smp = samp;
                 double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(samp_msh * Convert.ToDouble(smp) / xtf_ping_header.SensorPrimaryAltitude);
 
-                // Starboard mirrors port: nadir lands at bin num_bins/2 and 45 degrees at bin 270.
-                int bc = Convert.ToInt32((Convert.ToDouble(angle_max) + Convert.ToDouble(angle)) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
+                // Starboard mirrors port: nadir lands at bin num_bins/2 and 45 degrees at bin 270;
+                // angles short of 90 stay below num_bins.
+                int bc = (int)((Convert.ToDouble(angle_max) + Convert.ToDouble(angle)) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
                 bin_sum[bc] += ss_data_stbd[samp];
                 bin_cnt[bc]++;
 
@@ -288,7 +290,7 @@ namespace ss_viewer_sharp
                 {
                     // The scan stops at the first header after the block that holds this ping, so
                     // the bins read last belong to that block.
-                    if (ping >= ping_start1 && ping < ping_end1) break;
+                    if (ping >= ping_start1 && ping <= ping_end1) break;
                     string[] words = line.Split(' ');
                     if (ping_start1 == -1)
                     {
@@ -297,8 +299,8 @@ namespace ss_viewer_sharp
                     } 
                     else
                     {
-                        ping_start1 = ping_start2;
-                        ping_end1 = ping_end2;
+                        ping_start1 = Convert.ToInt32(words[1]);
+                        ping_end1 = Convert.ToInt32(words[2]);
                         ping_start2 = Convert.ToInt32(words[1]);
                         ping_end2 = Convert.ToInt32(words[2]);
                     }
@@ -328,12 +330,12 @@ namespace ss_viewer_sharp
                 if (do_port){
                     samp = samples - smp;
                     angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * samp / altitude);
-                    bin = (int)((angle_max - angle) / (angle_max * 2 / num_bins));
+                    bin = (int)((angle_max - angle) / (angle_max * 2.0 / num_bins));
                 } 
                 else 
                 {
                     angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * samp / altitude);
-                    bin = (int)((angle + angle_max) / (angle_max * 2 / num_bins));
+                    bin = (int)((angle + angle_max) / (angle_max * 2.0 / num_bins));
                 }
 
                 // The cast truncates toward zero, unlike the rounding in apply_beam_calc.

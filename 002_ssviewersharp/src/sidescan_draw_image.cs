@@ -44,7 +44,7 @@ namespace ss_viewer_sharp
         public unsafe static void create_bitmap_data(byte[] byte_array, int pings, int samples)
         {
             Rectangle rect = new Rectangle(0, 0, main_bitmap.Width, main_bitmap.Height);
-            System.Drawing.Imaging.BitmapData bitmapData = main_bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, main_bitmap.PixelFormat);
+            System.Drawing.Imaging.BitmapData bitmapData = main_bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.WriteOnly, main_bitmap.PixelFormat);
 
             byte* ptr = (byte*)(void*)bitmapData.Scan0;
 
@@ -1009,6 +1009,8 @@ namespace ss_viewer_sharp
                 }
 
                 pen1.Dispose();
+                drawFont.Dispose();
+                drawBrush.Dispose();
                 gfx.Dispose();
 
                 sidescan_image_pbox.Invalidate(new Rectangle(0, 0, sidescan_image_pbox.Width, sidescan_image_pbox.Height));

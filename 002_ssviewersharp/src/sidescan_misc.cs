@@ -170,7 +170,7 @@ namespace ss_viewer_sharp {
 							ref System.Collections.Generic.List<int> ss_data_starboard,
 							ref int sample_out, ref bool is_sonar) {
 
-			uint suppos = 0;
+			int suppos = 0;
 			uint skip;
 
 			// Hidden sonar records are parsed to keep the stream aligned but are never reported as
@@ -187,7 +187,7 @@ namespace ss_viewer_sharp {
 				}
 				// Bytes left in the record after the 256 taken by the ping header. Each channel
 				// subtracts its own header and samples, and whatever remains is skipped below.
-				suppos = xtf_ping_header.NumBytesThisRecord - 256;
+				suppos = (int)xtf_ping_header.NumBytesThisRecord - 256;
 				for (int i = 0; i < xtf_ping_header.NumChansToFollow; i++) {
 					if (!xtf_read.read_xtf_ping_channel_header(br)) {
 						MessageBox.Show("Failed to read ping channel header");
@@ -201,7 +201,7 @@ namespace ss_viewer_sharp {
 					sidescan_info.bytes_per_sample = (byte)xtf_fileheader.BytesPerSample[i];
 					// For example, 1000 samples at 2 bytes each gives 2000 bytes to read or skip.
 					skip = (uint)(sample_out*sidescan_info.bytes_per_sample);
-					suppos -= ss_defines.XTF_PING_CHANNEL_HEADER_BYTES;
+					suppos -= (int)ss_defines.XTF_PING_CHANNEL_HEADER_BYTES;
 					// Sidescan view reads only sidescan-typed channels of visible sonar records,
 					// and not when skip_read is set. Both-sides view reads non-sidescan channels
 					// among the first two, and angle view reads them from index 2 on.
@@ -227,7 +227,7 @@ namespace ss_viewer_sharp {
 					else {
 						br.BaseStream.Seek(skip, SeekOrigin.Current);
 					}
-					suppos -= skip;
+					suppos -= (int)skip;
 				}
 				if (suppos < 0) {
 					MessageBox.Show("Overshoot in data read -- corrupt file?");
@@ -264,6 +264,7 @@ namespace ss_viewer_sharp {
 
 			// LOAD_BEAM writes a gain set for each block of ping_beams pings; a data pass with
 			// beam correction reads them back, the block a ping is in and the next one.
+			FileStream		fs = null;
 			StreamWriter	beam_writer = null;
 			StreamReader	beam_reader = null;
 			int				block_first = 0;
@@ -276,7 +277,7 @@ namespace ss_viewer_sharp {
 			try {
 				sidescan_info.filename = filename;
 
-				FileStream		fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+				fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
 				BinaryReader	br = new BinaryReader((Stream)fs);
 				read_xtf		xtf_read = new read_xtf();
 
@@ -456,6 +457,12 @@ namespace ss_viewer_sharp {
 		  		show_file_load_info(ss_defines.LOAD_NONE, filename);
 				return false;
 			}
+			finally {
+				// The early returns and a failure let go of the files too.
+				if (fs != null) fs.Close();
+				if (beam_writer != null) beam_writer.Close();
+				if (beam_reader != null) beam_reader.Close();
+			}
 		}
 
 		/// <summary>
@@ -499,8 +506,8 @@ namespace ss_viewer_sharp {
 								xtf_ping_header.SensorXcoordinate;
 			}
 			else {
-				if (samples_data*2 < sidescan_info.samples_min) sidescan_info.samples_min = samples_data*mult;
-				if (samples_data*2 > sidescan_info.samples_max) sidescan_info.samples_max = samples_data*mult;
+				if (samples_data*mult < sidescan_info.samples_min) sidescan_info.samples_min = samples_data*mult;
+				if (samples_data*mult > sidescan_info.samples_max) sidescan_info.samples_max = samples_data*mult;
 				if (a < sidescan_info.range_min) sidescan_info.range_min = a;
 				if (a > sidescan_info.range_max) sidescan_info.range_max = a;
 				if (xtf_ping_header.SensorYcoordinate > 
@@ -518,7 +525,7 @@ namespace ss_viewer_sharp {
 			}
 
 			for (int i=0; i<ss_data_port.Count; i++) {
-				if (ping_cnt == 0) {
+				if (ping_cnt == 0 && i == 0) {
 					sidescan_info.amp_min = sidescan_info.amp_max = ss_data_port[i];
 				}
 				else {
@@ -656,6 +663,13 @@ namespace ss_viewer_sharp {
 				sidescan_draw_image.main_bitmap = new Bitmap(sidescan_info.samples_max, 
 						sidescan_info.pings_displayed, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 			}
+			// The old views are disposed before they are replaced.
+			if (sidescan_draw_image.sidescan_image_pbox.BackgroundImage != null) {
+				sidescan_draw_image.sidescan_image_pbox.BackgroundImage.Dispose();
+			}
+			if (sidescan_draw_image.sidescan_image_pbox.Image != null) {
+				sidescan_draw_image.sidescan_image_pbox.Image.Dispose();
+			}
 			Bitmap bg_bitmap = new Bitmap(100, 100);
 			sidescan_draw_image.sidescan_image_pbox.BackgroundImage = bg_bitmap;
 			Bitmap c_bitmap = new Bitmap(100, 100);
@@ -761,10 +775,9 @@ namespace ss_viewer_sharp {
 
 		public class file_utilities {
 			public static void remove_extension(string in_name, ref string out_name) {
-				// Cuts at the last dot anywhere in the string, so a dot in a folder name with none
-				// in the file name cuts inside the folder. A name without a dot is returned
-				// unchanged.
-				if (in_name.LastIndexOf('.') >= 0) { // last '.')
+				// Cuts at the last dot of the file name; a dot in a folder name is left, and a
+				// name without a dot is returned unchanged.
+				if (in_name.LastIndexOf('.') > in_name.LastIndexOfAny(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar })) { // last '.')
 					out_name = in_name.Substring(0, in_name.LastIndexOf('.'));
 				}
 				else {
