@@ -441,9 +441,6 @@ namespace ss_viewer_sharp {
 					}
 					beam_writer.Close();
 				}
-				if (beam_reader != null) {
-					beam_reader.Close();
-				}
 
 				if (do_flag == ss_defines.LOAD_DATA || do_flag == ss_defines.LOAD_PINGS ) {
 					sidescan_draw_image.create_bitmap_data(ss_data, pings, samples_out);
