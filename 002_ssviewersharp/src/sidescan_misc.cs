@@ -313,7 +313,6 @@ namespace ss_viewer_sharp {
 					bottom_pick_array = new int[sidescan_info.pings_displayed];
 					if (sidescan_map.beam_correct) {
 						if (!sidescan_cal_beam.open_beam_file(filename, ref beam_reader)) {
-							br.Close();
 							return false;
 						}
 						read_beam_block(beam_reader, ref beam_start, ref beam_stop, ref beam_bins, ref beam_par);
@@ -439,7 +438,6 @@ namespace ss_viewer_sharp {
 					if (pingcount > block_first) {
 						sidescan_cal_beam.compute_beam_pattern(0.0, block_first, pingcount - 1, beam_writer);
 					}
-					beam_writer.Close();
 				}
 
 				if (do_flag == ss_defines.LOAD_DATA || do_flag == ss_defines.LOAD_PINGS ) {
