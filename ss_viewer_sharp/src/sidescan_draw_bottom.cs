@@ -16,7 +16,7 @@ namespace ss_viewer_sharp
 
         public static void draw_bottom_pick()
         {
-            if ((sidescan_draw_image.main_bitmap == null) || (sidescan_misc.xtf_channel_view == 0))
+            if ((sidescan_draw_image.main_bitmap == null) || (sidescan_misc.xtf_channel_view == ss_defines.XTF_SSPLOT))
             {
                 return;
             }

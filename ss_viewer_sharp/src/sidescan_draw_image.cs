@@ -39,7 +39,7 @@ namespace ss_viewer_sharp
         /// <summary>
         /// Writes one byte per pixel and skips only the row padding (Stride - Width), so
         /// main_bitmap must be one byte per pixel. Its width must also equal the inner loop count:
-        /// pings_displayed when xtf_channel_view is 0, samples_max otherwise.
+        /// pings_displayed when xtf_channel_view is XTF_SSPLOT, samples_max otherwise.
         /// </summary>
         public unsafe static void create_bitmap_data(byte[] byte_array, int pings, int samples)
         {
@@ -49,7 +49,7 @@ namespace ss_viewer_sharp
             byte* ptr = (byte*)(void*)bitmapData.Scan0;
 
 
-            if (sidescan_misc.xtf_channel_view == 0)
+            if (sidescan_misc.xtf_channel_view == ss_defines.XTF_SSPLOT)
             {
                 for (int y = 0; y < SidescanViewer.sidescan_info.samples_max; y++)
                 {

@@ -117,10 +117,10 @@ namespace ss_viewer_sharp {
 			int num_star = 0;
 
 			for (int i = 0; i < xtf_fileheader.NumberOfSonarChannels; i++) {
-				if (xtf_fileheader.TypeOfChannel[i] == 0) {
+				if (xtf_fileheader.TypeOfChannel[i] == ss_defines.XTF_TYPE_SIDESCAN) {
 					num_port++;
 				}
-				if (xtf_fileheader.TypeOfChannel[i] == 1) {
+				if (xtf_fileheader.TypeOfChannel[i] == ss_defines.XTF_TYPE_PORT) {
 					num_sonar++;
 				}
 				if (xtf_fileheader.TypeOfChannel[i] == 2) {
@@ -132,7 +132,7 @@ namespace ss_viewer_sharp {
 				MessageBox.Show("Number of port channels does not equal number of starbord channels");
 				return false;
 			}
-			else if (xtf_fileheader.NumberOfSonarChannels > 2 && xtf_channel_view == -1) {
+			else if (xtf_fileheader.NumberOfSonarChannels > 2 && xtf_channel_view == ss_defines.XTF_NOTDEFINED) {
 				bool ss3 = true;  //3rd beam angle channel
 				bool ss2 = true;  //2nd beam angle channel
 				bool ss0 = true;  //normal ss channel
