@@ -14,10 +14,10 @@ namespace ss_viewer_sharp
         {
 
             // calculate width of sample in meters
-            double samp_msh = Math.Sqrt(xtf_ping_channel_header.SlantRange * xtf_ping_channel_header.SlantRange - xtf_ping_header.SensorPrimaryAltitude * xtf_ping_header.SensorPrimaryAltitude);
+            double sample_size = Math.Sqrt(xtf_ping_channel_header.SlantRange * xtf_ping_channel_header.SlantRange - xtf_ping_header.SensorPrimaryAltitude * xtf_ping_header.SensorPrimaryAltitude);
             // Ground width per sample is the horizontal range over the sample count; for example,
             // slant 100 m and altitude 60 m give 80 m, which is 0.1 m per sample over 800 samples.
-            samp_msh = samp_msh / Convert.ToDouble(samples);
+            sample_size = sample_size / Convert.ToDouble(samples);
 
             for (int smp = 0; smp < samples; smp++)
             {
@@ -25,7 +25,7 @@ namespace ss_viewer_sharp
                 // Port samples run from the outer edge inward, so the distance count is reversed
                 // and runs from samples down to 1.
                 int samp = samples - smp;
-                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(samp_msh * Convert.ToDouble(samp) / xtf_ping_header.SensorPrimaryAltitude);
+                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / xtf_ping_header.SensorPrimaryAltitude);
 
                 // Port maps 90 degrees to bin 0 and nadir to bin num_bins/2; for example, 45
                 // degrees gives (90-45)/0.5 = bin 90. Bins are truncated, as apply_beam_calc
@@ -40,7 +40,7 @@ namespace ss_viewer_sharp
             {
 
                 int smp = samp;
-                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(samp_msh * Convert.ToDouble(smp) / xtf_ping_header.SensorPrimaryAltitude);
+                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(smp) / xtf_ping_header.SensorPrimaryAltitude);
 
                 // Starboard mirrors port: nadir lands at bin num_bins/2 and 45 degrees at bin 270;
                 // angles short of 90 stay below num_bins.

@@ -21,13 +21,13 @@ namespace ss_viewer_sharp
                 return;
             }
 
-            int old_port = 0;
+            int old_bottom_pick = 0;
             int old_ping = 0;
             int center_offset = sidescan_draw_image.main_bitmap.Width / 2;
 
             Graphics gfx = Graphics.FromImage(sidescan_draw_image.sidescan_image_pbox.BackgroundImage);
-            Pen pen1 = new Pen(starboard_color);
-            Pen pen2 = new Pen(port_color);
+            Pen starboard_pen = new Pen(starboard_color);
+            Pen port_pen = new Pen(port_color);
 
 
             // View pixels per bitmap pixel in each axis.
@@ -42,43 +42,43 @@ namespace ss_viewer_sharp
                 int new_bottom_pick = sidescan_misc.bottom_pick_array[SidescanViewer.sidescan_info.pings_displayed - 1 - y];
 
                 // Each segment joins the previous row to this one, so the first row only seeds
-                // old_port and old_ping.
+                // old_bottom_pick and old_ping.
                 if (y > sidescan_draw_image.zoom_box_y1)
                 {
                     // The pick is an offset from the centre column. Starboard is drawn at centre
                     // plus pick and port is mirrored at centre minus pick.
-                    int new_port = new_bottom_pick + center_offset - sidescan_draw_image.zoom_box_x1;
-                    int old_port_offset = old_port + center_offset - sidescan_draw_image.zoom_box_x1;
-                    int new_ping = y - sidescan_draw_image.zoom_box_y1;
-                    int old_ping_offset = old_ping - sidescan_draw_image.zoom_box_y1;
+                    int new_x = new_bottom_pick + center_offset - sidescan_draw_image.zoom_box_x1;
+                    int old_x = old_bottom_pick + center_offset - sidescan_draw_image.zoom_box_x1;
+                    int new_y = y - sidescan_draw_image.zoom_box_y1;
+                    int old_y = old_ping - sidescan_draw_image.zoom_box_y1;
 
-                    new_port = (int)(new_port * pixel_to_pix_x);
-                    old_port_offset = (int)(old_port_offset * pixel_to_pix_x);
-                    new_ping = (int)(new_ping * pixel_to_pix_y);
-                    old_ping_offset = (int)(old_ping_offset * pixel_to_pix_y);
+                    new_x = (int)(new_x * pixel_to_pix_x);
+                    old_x = (int)(old_x * pixel_to_pix_x);
+                    new_y = (int)(new_y * pixel_to_pix_y);
+                    old_y = (int)(old_y * pixel_to_pix_y);
 
-                    gfx.DrawLine(pen1,
-                        new Point(new_port, new_ping),
-                        new Point(old_port_offset, old_ping_offset));
+                    gfx.DrawLine(starboard_pen,
+                        new Point(new_x, new_y),
+                        new Point(old_x, old_y));
 
-                    new_port = center_offset - new_bottom_pick - sidescan_draw_image.zoom_box_x1;
-                    old_port_offset = center_offset - old_port - sidescan_draw_image.zoom_box_x1;
+                    new_x = center_offset - new_bottom_pick - sidescan_draw_image.zoom_box_x1;
+                    old_x = center_offset - old_bottom_pick - sidescan_draw_image.zoom_box_x1;
 
-                    new_port = (int)(new_port * pixel_to_pix_x);
-                    old_port_offset = (int)(old_port_offset * pixel_to_pix_x);
+                    new_x = (int)(new_x * pixel_to_pix_x);
+                    old_x = (int)(old_x * pixel_to_pix_x);
 
-                    gfx.DrawLine(pen2,
-                        new Point(new_port, new_ping),
-                        new Point(old_port_offset, old_ping_offset));
+                    gfx.DrawLine(port_pen,
+                        new Point(new_x, new_y),
+                        new Point(old_x, old_y));
 
                 }
 
-                old_port = new_bottom_pick;
+                old_bottom_pick = new_bottom_pick;
                 old_ping = y;
             }
 
-            pen1.Dispose();
-            pen2.Dispose();
+            starboard_pen.Dispose();
+            port_pen.Dispose();
             gfx.Dispose();
 
             // Called after the pick lines, so range lines and labels are drawn over them.

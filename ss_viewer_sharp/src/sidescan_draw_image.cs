@@ -20,8 +20,8 @@ namespace ss_viewer_sharp
         public static PictureBox sidescan_thumb_pbox;
 
         public static decimal range_lines_resolution = 10;
-        public static decimal rangle_lines_thickness = 1;
-        public static System.Drawing.Color rangle_lines_color = System.Drawing.Color.Blue;
+        public static decimal range_lines_thickness = 1;
+        public static System.Drawing.Color range_lines_color = System.Drawing.Color.Blue;
         public static bool do_draw_range_lines = false;
 
         public static int start_ping = 0;
@@ -947,16 +947,16 @@ namespace ss_viewer_sharp
 
                 double range_to_pixel_scaling = Convert.ToDouble(bitmap_center) / SidescanViewer.sidescan_info.range_max;
                 Graphics gfx = Graphics.FromImage(sidescan_image_pbox.BackgroundImage);
-                Pen pen1 = new Pen(rangle_lines_color, (float)(float)rangle_lines_thickness);
+                Pen pen1 = new Pen(range_lines_color, (float)(float)range_lines_thickness);
                 Font drawFont = new Font("Arial", 8, FontStyle.Bold);
-                SolidBrush drawBrush = new SolidBrush(rangle_lines_color);
+                SolidBrush drawBrush = new SolidBrush(range_lines_color);
 
                 // Starts at the first multiple of the resolution above range_max, then steps down
                 // to the first mark within the range at the zoom box's left edge. With range_max
                 // 50, resolution 10 and x1 200, that is 60 stepped down to 40.
                 int range_lines = (int)(SidescanViewer.sidescan_info.range_max / (double)(double)range_lines_resolution) + 1;
                 double current_range_line = (double)(double)range_lines_resolution * (double)range_lines;
-                int thumb_height = sidescan_image_pbox.Image.Height;
+                int image_height = sidescan_image_pbox.Image.Height;
 
                 while (current_range_line > (((double)bitmap_center - (double)zoom_box_x1) / range_to_pixel_scaling))
                 {
@@ -975,8 +975,8 @@ namespace ss_viewer_sharp
                             int zoom_x = 0;
                             int zoom_y = 0;
                             sidescan_drawing.bitmap_coord_to_zoom_pixel(x, 0, ref zoom_x, ref zoom_y);
-                            gfx.DrawLine(pen1, new Point(zoom_x, 0), new Point(zoom_x, thumb_height));
-                            gfx.DrawString(string.Format("{0:f1}", current_range_line), drawFont, drawBrush, zoom_x, thumb_height - (int)(drawFont.GetHeight() + 1));
+                            gfx.DrawLine(pen1, new Point(zoom_x, 0), new Point(zoom_x, image_height));
+                            gfx.DrawString(string.Format("{0:f1}", current_range_line), drawFont, drawBrush, zoom_x, image_height - (int)(drawFont.GetHeight() + 1));
                             current_range_line = current_range_line - (double)(double)range_lines_resolution;
                         }
                     }
@@ -1001,8 +1001,8 @@ namespace ss_viewer_sharp
                             int zoom_x = 0;
                             int zoom_y = 0;
                             sidescan_drawing.bitmap_coord_to_zoom_pixel(x, 0, ref zoom_x, ref zoom_y);
-                            gfx.DrawLine(pen1, new Point(zoom_x, 0), new Point(zoom_x, thumb_height));
-                            gfx.DrawString(string.Format("{0:f1}", current_range_line), drawFont, drawBrush, zoom_x, thumb_height - (int)(drawFont.GetHeight() + 1));
+                            gfx.DrawLine(pen1, new Point(zoom_x, 0), new Point(zoom_x, image_height));
+                            gfx.DrawString(string.Format("{0:f1}", current_range_line), drawFont, drawBrush, zoom_x, image_height - (int)(drawFont.GetHeight() + 1));
                             current_range_line = current_range_line + (double)(double)range_lines_resolution;
                         }
                     }

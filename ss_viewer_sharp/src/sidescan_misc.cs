@@ -112,23 +112,23 @@ namespace ss_viewer_sharp {
 		/// there are more than two channels and no view has been chosen yet.
 		/// </summary>
 		public static bool handle_xtf_channels() {
+			int num_sidescan = 0;
 			int num_port = 0;
-			int num_sonar = 0;
 			int num_star = 0;
 
 			for (int i = 0; i < xtf_fileheader.NumberOfSonarChannels; i++) {
 				if (xtf_fileheader.TypeOfChannel[i] == ss_defines.XTF_TYPE_SIDESCAN) {
-					num_port++;
+					num_sidescan++;
 				}
 				if (xtf_fileheader.TypeOfChannel[i] == ss_defines.XTF_TYPE_PORT) {
-					num_sonar++;
+					num_port++;
 				}
 				if (xtf_fileheader.TypeOfChannel[i] == 2) {
 					num_star++;
 				}
 			}
 
-			if (num_sonar != num_star) {
+			if (num_port != num_star) {
 				MessageBox.Show("Number of port channels does not equal number of starbord channels");
 				return false;
 			}
@@ -137,10 +137,10 @@ namespace ss_viewer_sharp {
 				bool ss2 = true;  //2nd beam angle channel
 				bool ss0 = true;  //normal ss channel
 
-				if (num_port == 0) { //no port only, NO SIDESCAN
+				if (num_sidescan == 0) { //no sidescan channel, NO SIDESCAN
 					ss0 = false;
 				}
-				if (num_port > 0 && xtf_fileheader.NumberOfSonarChannels == 3) { //3 channel beam angle, NO SIDESCAN
+				if (num_sidescan > 0 && xtf_fileheader.NumberOfSonarChannels == 3) { //3 channel beam angle, NO SIDESCAN
 					ss2 = false;
 				}
 
@@ -170,7 +170,7 @@ namespace ss_viewer_sharp {
 							ref System.Collections.Generic.List<int> ss_data_starboard,
 							ref int sample_out, ref bool is_sonar) {
 
-			int suppos = 0;
+			int bytes_left = 0;
 			uint skip;
 
 			// Hidden sonar records are parsed to keep the stream aligned but are never reported as
@@ -187,7 +187,7 @@ namespace ss_viewer_sharp {
 				}
 				// Bytes left in the record after the 256 taken by the ping header. Each channel
 				// subtracts its own header and samples, and whatever remains is skipped below.
-				suppos = (int)xtf_ping_header.NumBytesThisRecord - 256;
+				bytes_left = (int)xtf_ping_header.NumBytesThisRecord - 256;
 				for (int i = 0; i < xtf_ping_header.NumChansToFollow; i++) {
 					if (!xtf_read.read_xtf_ping_channel_header(br)) {
 						MessageBox.Show("Failed to read ping channel header");
@@ -201,7 +201,7 @@ namespace ss_viewer_sharp {
 					sidescan_info.bytes_per_sample = (byte)xtf_fileheader.BytesPerSample[i];
 					// For example, 1000 samples at 2 bytes each gives 2000 bytes to read or skip.
 					skip = (uint)(sample_out*sidescan_info.bytes_per_sample);
-					suppos -= (int)ss_defines.XTF_PING_CHANNEL_HEADER_BYTES;
+					bytes_left -= (int)ss_defines.XTF_PING_CHANNEL_HEADER_BYTES;
 					// Sidescan view reads only sidescan-typed channels of visible sonar records,
 					// and not when skip_read is set. Both-sides view reads non-sidescan channels
 					// among the first two, and angle view reads them from index 2 on.
@@ -227,14 +227,14 @@ namespace ss_viewer_sharp {
 					else {
 						br.BaseStream.Seek(skip, SeekOrigin.Current);
 					}
-					suppos -= (int)skip;
+					bytes_left -= (int)skip;
 				}
-				if (suppos < 0) {
+				if (bytes_left < 0) {
 					MessageBox.Show("Overshoot in data read -- corrupt file?");
 					return false;
 				}
-				if (suppos > 0) {
-					br.BaseStream.Seek(suppos, SeekOrigin.Current);
+				if (bytes_left > 0) {
+					br.BaseStream.Seek(bytes_left, SeekOrigin.Current);
 				} 
 			}
 			else {
