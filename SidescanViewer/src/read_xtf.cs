@@ -304,12 +304,12 @@ namespace SidescanViewer
                     if (sample_bytes == 2)
                     {
                         sample_int16 = br.ReadInt16();
-                        data.Add((int)sample_int16);
+                        data.Add(sample_int16);
                     }
                     else
                     {
                         sample_byte = br.ReadByte();
-                        data.Add((int)sample_byte);
+                        data.Add(sample_byte);
                     }
                     n = n + 1;
                 }

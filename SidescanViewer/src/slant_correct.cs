@@ -239,8 +239,6 @@ namespace SidescanViewer
         {
             
             int[] data_before_corrections = new int[samples];
-            int last_data_value = 0;
-            int sample_skip = 0;
             int test_samples = 0;
             double res = 0.0;
             double scale_ratio = 1.0;

@@ -30,7 +30,7 @@ namespace ss_viewer_sharp
                 // Port maps 90 degrees to bin 0 and nadir to bin num_bins/2; for example, 45
                 // degrees gives (90-45)/0.5 = bin 90. Bins are truncated, as apply_beam_calc
                 // takes them.
-                int bc = (int)((Convert.ToDouble(angle_max) - Convert.ToDouble(angle)) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
+                int bc = (int)((Convert.ToDouble(angle_max) - angle) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
                 bin_sum[bc] += ss_data_port[smp];
                 bin_cnt[bc]++;
 
@@ -39,12 +39,11 @@ namespace ss_viewer_sharp
             for (int samp = 0; samp < samples; samp++)
             {
 
-                int smp = samp;
-                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(smp) / xtf_ping_header.SensorPrimaryAltitude);
+                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / xtf_ping_header.SensorPrimaryAltitude);
 
                 // Starboard mirrors port: nadir lands at bin num_bins/2 and 45 degrees at bin 270;
                 // angles short of 90 stay below num_bins.
-                int bc = (int)((Convert.ToDouble(angle_max) + Convert.ToDouble(angle)) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
+                int bc = (int)((Convert.ToDouble(angle_max) + angle) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
                 bin_sum[bc] += ss_data_stbd[samp];
                 bin_cnt[bc]++;
 
@@ -87,8 +86,8 @@ namespace ss_viewer_sharp
             }
 
             // A side with no filled bins gives a NaN mean here, but no bin on that side reads it.
-            double port_mean = Convert.ToDouble(port_max) / Convert.ToDouble(port_samples);
-            double stbd_mean = Convert.ToDouble(stbd_max) / Convert.ToDouble(stbd_samples);
+            double port_mean = port_max / Convert.ToDouble(port_samples);
+            double stbd_mean = stbd_max / Convert.ToDouble(stbd_samples);
 
             // Readers take words 1 and 2 as the first and last ping and word 3 as the bin count.
             sw.WriteLine("#Ping {0} {1} {2} {3} {4}", ping_start, ping_end, num_bins, sidescan_info.amp_min, sidescan_info.amp_min);
@@ -247,14 +246,14 @@ namespace ss_viewer_sharp
                 if (do_port)
                 {
                     samp = samples - smp;
-                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(Convert.ToDouble(sample_size) * Convert.ToDouble(samp) / altitude);
+                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / altitude);
                     // The bin width follows par.Count, so the gain set loaded from the file
                     // decides the binning.
                     bin = (int)((Convert.ToDouble(angle_max) - angle) / (Convert.ToDouble(angle_max) * 2 / Convert.ToDouble(par.Count)));
                 }
                 else
                 {
-                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(Convert.ToDouble(sample_size) * Convert.ToDouble(samp) / altitude);
+                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / altitude);
                     bin = (int)((angle + Convert.ToDouble(angle_max)) / (Convert.ToDouble(angle_max) * 2 / Convert.ToDouble(par.Count)));
                 }
 

@@ -56,7 +56,7 @@ namespace ss_viewer_sharp
                     for (int x = 0; x < SidescanViewer.sidescan_info.pings_displayed; x++)
                     {
                         // course range axis, fine along track axis in sonar format
-                        *ptr = (byte)(byte_array[y + SidescanViewer.sidescan_info.samples_max * x]);
+                        *ptr = byte_array[y + SidescanViewer.sidescan_info.samples_max * x];
                         ptr++;
                     }
 
@@ -71,7 +71,7 @@ namespace ss_viewer_sharp
                 {
                     for (int x = 0; x < SidescanViewer.sidescan_info.samples_max; x++)
                     {
-                        *ptr = (byte)(byte_array[x + SidescanViewer.sidescan_info.samples_max * y]);
+                        *ptr = byte_array[x + SidescanViewer.sidescan_info.samples_max * y];
                         ptr++;
                     }
 
@@ -947,20 +947,20 @@ namespace ss_viewer_sharp
 
                 double range_to_pixel_scaling = Convert.ToDouble(bitmap_center) / SidescanViewer.sidescan_info.range_max;
                 Graphics gfx = Graphics.FromImage(sidescan_image_pbox.BackgroundImage);
-                Pen pen1 = new Pen(range_lines_color, (float)(float)range_lines_thickness);
+                Pen pen1 = new Pen(range_lines_color, (float)range_lines_thickness);
                 Font drawFont = new Font("Arial", 8, FontStyle.Bold);
                 SolidBrush drawBrush = new SolidBrush(range_lines_color);
 
                 // Starts at the first multiple of the resolution above range_max, then steps down
                 // to the first mark within the range at the zoom box's left edge. With range_max
                 // 50, resolution 10 and x1 200, that is 60 stepped down to 40.
-                int range_lines = (int)(SidescanViewer.sidescan_info.range_max / (double)(double)range_lines_resolution) + 1;
-                double current_range_line = (double)(double)range_lines_resolution * (double)range_lines;
+                int range_lines = (int)(SidescanViewer.sidescan_info.range_max / (double)range_lines_resolution) + 1;
+                double current_range_line = (double)range_lines_resolution * (double)range_lines;
                 int image_height = sidescan_image_pbox.Image.Height;
 
                 while (current_range_line > (((double)bitmap_center - (double)zoom_box_x1) / range_to_pixel_scaling))
                 {
-                    current_range_line = current_range_line - (double)(double)range_lines_resolution;
+                    current_range_line = current_range_line - (double)range_lines_resolution;
                 }
                 for (int x = zoom_box_x1; x < zoom_box_x2; x++)
                 {
@@ -977,7 +977,7 @@ namespace ss_viewer_sharp
                             sidescan_drawing.bitmap_coord_to_zoom_pixel(x, 0, ref zoom_x, ref zoom_y);
                             gfx.DrawLine(pen1, new Point(zoom_x, 0), new Point(zoom_x, image_height));
                             gfx.DrawString(string.Format("{0:f1}", current_range_line), drawFont, drawBrush, zoom_x, image_height - (int)(drawFont.GetHeight() + 1));
-                            current_range_line = current_range_line - (double)(double)range_lines_resolution;
+                            current_range_line = current_range_line - (double)range_lines_resolution;
                         }
                     }
                     else
@@ -992,7 +992,7 @@ namespace ss_viewer_sharp
                         }
                         while (current_range_line < (((double)zoom_box_x1 - (double)bitmap_center) / range_to_pixel_scaling))
                         {
-                            current_range_line = current_range_line + (double)(double)range_lines_resolution;
+                            current_range_line = current_range_line + (double)range_lines_resolution;
                         }
                         double new_range_ref = ((double)x - (double)bitmap_center) / range_to_pixel_scaling;
 
@@ -1003,7 +1003,7 @@ namespace ss_viewer_sharp
                             sidescan_drawing.bitmap_coord_to_zoom_pixel(x, 0, ref zoom_x, ref zoom_y);
                             gfx.DrawLine(pen1, new Point(zoom_x, 0), new Point(zoom_x, image_height));
                             gfx.DrawString(string.Format("{0:f1}", current_range_line), drawFont, drawBrush, zoom_x, image_height - (int)(drawFont.GetHeight() + 1));
-                            current_range_line = current_range_line + (double)(double)range_lines_resolution;
+                            current_range_line = current_range_line + (double)range_lines_resolution;
                         }
                     }
                 }

@@ -214,12 +214,12 @@ namespace ss_viewer_sharp {
 						// Port-typed channels go to the port list; every other selected channel
 						// goes to starboard.
 						if (xtf_fileheader.TypeOfChannel[i] == ss_defines.XTF_TYPE_PORT) {
-							if (!xtf_read.read_xtf_ping_data2(br, (uint)sample_out, (uint)sidescan_info.bytes_per_sample, ref ss_data_port)) {
+							if (!xtf_read.read_xtf_ping_data2(br, (uint)sample_out, sidescan_info.bytes_per_sample, ref ss_data_port)) {
 								return false;
 							}
 						}
 						else {
-							if (!xtf_read.read_xtf_ping_data2(br, (uint)sample_out, (uint)sidescan_info.bytes_per_sample, ref ss_data_starboard)) {
+							if (!xtf_read.read_xtf_ping_data2(br, (uint)sample_out, sidescan_info.bytes_per_sample, ref ss_data_starboard)) {
 								return false;
 							}
 						}
@@ -278,7 +278,7 @@ namespace ss_viewer_sharp {
 				sidescan_info.filename = filename;
 
 				fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
-				BinaryReader	br = new BinaryReader((Stream)fs);
+				BinaryReader	br = new BinaryReader(fs);
 				read_xtf		xtf_read = new read_xtf();
 
 				string	basename = null;
@@ -488,12 +488,12 @@ namespace ss_viewer_sharp {
 				sidescan_info.samples_max = samples_data*mult;
 				sidescan_info.samples_min = samples_data*mult;
 				sidescan_info.time_start = new DateTime(
-								(int)xtf_ping_header.Year,
-								(int)xtf_ping_header.Month,
-								(int)xtf_ping_header.Day,
-								(int)xtf_ping_header.Hour,
-								(int)xtf_ping_header.Minute,
-								(int)xtf_ping_header.Second);
+								xtf_ping_header.Year,
+								xtf_ping_header.Month,
+								xtf_ping_header.Day,
+								xtf_ping_header.Hour,
+								xtf_ping_header.Minute,
+								xtf_ping_header.Second);
 				sidescan_info.nav_units = (byte)xtf_fileheader.NavUnits;
 				sidescan_info.min_latitude = sidescan_info.max_latitude = 
 								xtf_ping_header.SensorYcoordinate;
@@ -539,12 +539,12 @@ namespace ss_viewer_sharp {
 				sidescan_info.pings_displayed = sidescan_draw_image.stop_ping - sidescan_draw_image.start_ping;
 			}
 			sidescan_info.time_stop = new DateTime(
-							(int)xtf_ping_header.Year,
-							(int)xtf_ping_header.Month,
-							(int)xtf_ping_header.Day,
-							(int)xtf_ping_header.Hour,
-							(int)xtf_ping_header.Minute,
-							(int)xtf_ping_header.Second);
+							xtf_ping_header.Year,
+							xtf_ping_header.Month,
+							xtf_ping_header.Day,
+							xtf_ping_header.Hour,
+							xtf_ping_header.Minute,
+							xtf_ping_header.Second);
 
 			if (xtf_channel_view == ss_defines.XTF_SSPLOT) {
 				sidescan_info.samples = sidescan_info.samples_max/2;
