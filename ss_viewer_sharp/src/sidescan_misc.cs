@@ -291,14 +291,15 @@ namespace ss_viewer_sharp {
 
 				//------------Handle user request for number of pings to display--------
 				if (do_flag == ss_defines.LOAD_DATA && sidescan_info.pings > sidescan_info.pings_displayed) {
-					load_ping_button.Enabled = true;
-					load_ping_menu.Enabled = true;
 					//----------Put dialog in to enter number of pings to display in native--------
 					pings_displayed_chooser pdc  = new pings_displayed_chooser();
 					DialogResult pdr = pdc.ShowDialog();
 					if (pdr != DialogResult.OK) {
 						return false;
 					}
+					// Load Pings is for a file whose window was chosen; a cancelled open leaves it off.
+					load_ping_button.Enabled = true;
+					load_ping_menu.Enabled = true;
 				}
 
 				//------------Make ping array and bottom pick array --------
