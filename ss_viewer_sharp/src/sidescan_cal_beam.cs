@@ -17,7 +17,7 @@ namespace ss_viewer_sharp
             double sample_size = Math.Sqrt(xtf_ping_channel_header.SlantRange * xtf_ping_channel_header.SlantRange - xtf_ping_header.SensorPrimaryAltitude * xtf_ping_header.SensorPrimaryAltitude);
             // Ground width per sample is the horizontal range over the sample count; for example,
             // slant 100 m and altitude 60 m give 80 m, which is 0.1 m per sample over 800 samples.
-            sample_size = sample_size / Convert.ToDouble(samples);
+            sample_size = sample_size / samples;
 
             for (int smp = 0; smp < samples; smp++)
             {
@@ -25,12 +25,12 @@ namespace ss_viewer_sharp
                 // Port samples run from the outer edge inward, so the distance count is reversed
                 // and runs from samples down to 1.
                 int samp = samples - smp;
-                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / xtf_ping_header.SensorPrimaryAltitude);
+                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * samp / xtf_ping_header.SensorPrimaryAltitude);
 
                 // Port maps 90 degrees to bin 0 and nadir to bin num_bins/2; for example, 45
                 // degrees gives (90-45)/0.5 = bin 90. Bins are truncated, as apply_beam_calc
                 // takes them.
-                int bc = (int)((Convert.ToDouble(angle_max) - angle) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
+                int bc = (int)((angle_max - angle) / (angle_max * 2.0 / num_bins));
                 bin_sum[bc] += ss_data_port[smp];
                 bin_cnt[bc]++;
 
@@ -39,11 +39,11 @@ namespace ss_viewer_sharp
             for (int samp = 0; samp < samples; samp++)
             {
 
-                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / xtf_ping_header.SensorPrimaryAltitude);
+                double angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * samp / xtf_ping_header.SensorPrimaryAltitude);
 
                 // Starboard mirrors port: nadir lands at bin num_bins/2 and 45 degrees at bin 270;
                 // angles short of 90 stay below num_bins.
-                int bc = (int)((Convert.ToDouble(angle_max) + angle) / (Convert.ToDouble(angle_max) * 2.0 / Convert.ToDouble(num_bins)));
+                int bc = (int)((angle_max + angle) / (angle_max * 2.0 / num_bins));
                 bin_sum[bc] += ss_data_stbd[samp];
                 bin_cnt[bc]++;
 
@@ -65,7 +65,7 @@ namespace ss_viewer_sharp
             {
                 if (bin_cnt[bc] > 0 && bin_sum[bc] > 0)
                 {
-                    avg_amp[bc] = Convert.ToDouble(bin_sum[bc]) / Convert.ToDouble(bin_cnt[bc]);
+                    avg_amp[bc] = Convert.ToDouble(bin_sum[bc]) / bin_cnt[bc];
                     if (bc < (num_bins / 2))
                     {
                         port_max += avg_amp[bc];
@@ -86,8 +86,8 @@ namespace ss_viewer_sharp
             }
 
             // A side with no filled bins gives a NaN mean here, but no bin on that side reads it.
-            double port_mean = port_max / Convert.ToDouble(port_samples);
-            double stbd_mean = stbd_max / Convert.ToDouble(stbd_samples);
+            double port_mean = port_max / port_samples;
+            double stbd_mean = stbd_max / stbd_samples;
 
             // Readers take words 1 and 2 as the first and last ping and word 3 as the bin count.
             sw.WriteLine("#Ping {0} {1} {2} {3} {4}", ping_start, ping_end, num_bins, sidescan_info.amp_min, sidescan_info.amp_min);
@@ -212,7 +212,7 @@ namespace ss_viewer_sharp
 
             // r is 0 at start_ping and 1 at stop_ping; for start 100, stop 200 and ping 150, r is
             // 0.5 and each gain is the midpoint of the two sets.
-            double r = (Convert.ToDouble(ping) - Convert.ToDouble(start_ping)) / (Convert.ToDouble(stop_ping) - Convert.ToDouble(start_ping));
+            double r = (Convert.ToDouble(ping) - start_ping) / (Convert.ToDouble(stop_ping) - start_ping);
             for (int p = 0; p < tot_bins; p++)
             {
                 // When one set holds the empty-bin marker, the other set is used alone.
@@ -246,18 +246,18 @@ namespace ss_viewer_sharp
                 if (do_port)
                 {
                     samp = samples - smp;
-                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / altitude);
+                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * samp / altitude);
                     // The bin width follows par.Count, so the gain set loaded from the file
                     // decides the binning.
-                    bin = (int)((Convert.ToDouble(angle_max) - angle) / (Convert.ToDouble(angle_max) * 2 / Convert.ToDouble(par.Count)));
+                    bin = (int)((angle_max - angle) / (angle_max * 2.0 / par.Count));
                 }
                 else
                 {
-                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * Convert.ToDouble(samp) / altitude);
-                    bin = (int)((angle + Convert.ToDouble(angle_max)) / (Convert.ToDouble(angle_max) * 2 / Convert.ToDouble(par.Count)));
+                    angle = sidescan_misc.conversion_values.rad_to_deg * Math.Atan(sample_size * samp / altitude);
+                    bin = (int)((angle + angle_max) / (angle_max * 2.0 / par.Count));
                 }
 
-                ss_data[smp] = Convert.ToInt32(Math.Round((Convert.ToDouble(ss_data[smp]) * par[bin]), 0));
+                ss_data[smp] = Convert.ToInt32(Math.Round(ss_data[smp] * par[bin], 0));
             }
             }
             catch

@@ -31,8 +31,8 @@ namespace ss_viewer_sharp
 
 
             // View pixels per bitmap pixel in each axis.
-            double pixel_to_pix_x = (double)sidescan_draw_image.sidescan_image_pbox.Width / (double)(sidescan_draw_image.zoom_box_x2 - sidescan_draw_image.zoom_box_x1);
-            double pixel_to_pix_y = (double)sidescan_draw_image.sidescan_image_pbox.Height / (double)(sidescan_draw_image.zoom_box_y2 - sidescan_draw_image.zoom_box_y1);
+            double pixel_to_pix_x = (double)sidescan_draw_image.sidescan_image_pbox.Width / (sidescan_draw_image.zoom_box_x2 - sidescan_draw_image.zoom_box_x1);
+            double pixel_to_pix_y = (double)sidescan_draw_image.sidescan_image_pbox.Height / (sidescan_draw_image.zoom_box_y2 - sidescan_draw_image.zoom_box_y1);
 
 
             for (int y = sidescan_draw_image.zoom_box_y1; y < sidescan_draw_image.zoom_box_y2; y++)

@@ -259,8 +259,8 @@ namespace ss_viewer_sharp
             {
                 // Bitmap pixels per thumbnail pixel. With a bitmap 2000 wide and a thumbnail 200
                 // wide the factor is 10, so a zoom box from 500 to 900 draws at 50 with width 40.
-                double width_factor = (double)main_bitmap.Width / (double)(sidescan_thumb_pbox.Width);
-                double height_factor = (double)main_bitmap.Height / (double)(sidescan_thumb_pbox.Height);
+                double width_factor = (double)main_bitmap.Width / sidescan_thumb_pbox.Width;
+                double height_factor = (double)main_bitmap.Height / sidescan_thumb_pbox.Height;
 
                 expose_thumb_image();
 
@@ -315,8 +315,8 @@ namespace ss_viewer_sharp
             {
                 // Scales by the thumbnail background size rather than the control size, so the
                 // rectangle matches the image last drawn even if the control has resized since.
-                double width_factor = (double)main_bitmap.Width / (double)(sidescan_thumb_pbox.BackgroundImage.Width);
-                double height_factor = (double)main_bitmap.Height / (double)(sidescan_thumb_pbox.BackgroundImage.Height);
+                double width_factor = (double)main_bitmap.Width / sidescan_thumb_pbox.BackgroundImage.Width;
+                double height_factor = (double)main_bitmap.Height / sidescan_thumb_pbox.BackgroundImage.Height;
 
                 if (sidescan_thumb_pbox.Image != null)
                 {
@@ -651,7 +651,7 @@ namespace ss_viewer_sharp
 
             // The new top sits pan_overlap percent of the height above the old bottom. Rows 200 to
             // 400 with overlap 10 become 380 to 580. Only the bottom edge is clamped.
-            int new_y = zoom_box_y2 - (int)Math.Round(((double)y_size * (double)pan_overlap / 100.0));
+            int new_y = zoom_box_y2 - (int)Math.Round(((double)y_size * pan_overlap / 100.0));
             zoom_box_y1 = new_y;
             zoom_box_y2 = zoom_box_y1 + y_size;
 
@@ -676,7 +676,7 @@ namespace ss_viewer_sharp
 
             // Rows 200 to 400 with overlap 10 become 20 to 220, keeping 10 percent of the old view
             // in sight. Only the top edge is clamped.
-            int new_y = zoom_box_y1 + (int)Math.Round(((double)y_size * (double)pan_overlap / 100.0));
+            int new_y = zoom_box_y1 + (int)Math.Round(((double)y_size * pan_overlap / 100.0));
             zoom_box_y2 = new_y;
             zoom_box_y1 = zoom_box_y2 - y_size;
 
@@ -701,7 +701,7 @@ namespace ss_viewer_sharp
             int x_size = zoom_box_x2 - zoom_box_x1;
 
             // Mirrors do_pan_up on the x axis. Only the left edge is clamped.
-            int new_x = zoom_box_x1 + (int)Math.Round(((double)x_size * (double)pan_overlap / 100.0));
+            int new_x = zoom_box_x1 + (int)Math.Round(((double)x_size * pan_overlap / 100.0));
             zoom_box_x2 = new_x;
             zoom_box_x1 = zoom_box_x2 - x_size;
 
@@ -726,7 +726,7 @@ namespace ss_viewer_sharp
             int x_size = zoom_box_x2 - zoom_box_x1;
 
             // Mirrors do_pan_down on the x axis. Only the right edge is clamped.
-            int new_x = zoom_box_x2 - (int)Math.Round(((double)x_size * (double)pan_overlap / 100.0));
+            int new_x = zoom_box_x2 - (int)Math.Round(((double)x_size * pan_overlap / 100.0));
             zoom_box_x1 = new_x;
             zoom_box_x2 = zoom_box_x1 + x_size;
 
@@ -945,7 +945,7 @@ namespace ss_viewer_sharp
                 // With width 2000 and range_max 50 the scaling is 20 pixels per range unit.
                 int bitmap_center = main_bitmap.Width / 2;
 
-                double range_to_pixel_scaling = Convert.ToDouble(bitmap_center) / SidescanViewer.sidescan_info.range_max;
+                double range_to_pixel_scaling = bitmap_center / SidescanViewer.sidescan_info.range_max;
                 Graphics gfx = Graphics.FromImage(sidescan_image_pbox.BackgroundImage);
                 Pen pen1 = new Pen(range_lines_color, (float)range_lines_thickness);
                 Font drawFont = new Font("Arial", 8, FontStyle.Bold);
@@ -955,10 +955,10 @@ namespace ss_viewer_sharp
                 // to the first mark within the range at the zoom box's left edge. With range_max
                 // 50, resolution 10 and x1 200, that is 60 stepped down to 40.
                 int range_lines = (int)(SidescanViewer.sidescan_info.range_max / (double)range_lines_resolution) + 1;
-                double current_range_line = (double)range_lines_resolution * (double)range_lines;
+                double current_range_line = (double)range_lines_resolution * range_lines;
                 int image_height = sidescan_image_pbox.Image.Height;
 
-                while (current_range_line > (((double)bitmap_center - (double)zoom_box_x1) / range_to_pixel_scaling))
+                while (current_range_line > (((double)bitmap_center - zoom_box_x1) / range_to_pixel_scaling))
                 {
                     current_range_line = current_range_line - (double)range_lines_resolution;
                 }
@@ -966,7 +966,7 @@ namespace ss_viewer_sharp
                 {
                     if (x < bitmap_center)
                     {
-                        double new_range_ref = ((double)bitmap_center - (double)x) / range_to_pixel_scaling;
+                        double new_range_ref = ((double)bitmap_center - x) / range_to_pixel_scaling;
 
                         // Left of centre, range falls as x rises, so a line is drawn where the
                         // pixel range first drops to or below the pending mark.
@@ -990,11 +990,11 @@ namespace ss_viewer_sharp
                         {
                             current_range_line = 0.0;
                         }
-                        while (current_range_line < (((double)zoom_box_x1 - (double)bitmap_center) / range_to_pixel_scaling))
+                        while (current_range_line < (((double)zoom_box_x1 - bitmap_center) / range_to_pixel_scaling))
                         {
                             current_range_line = current_range_line + (double)range_lines_resolution;
                         }
-                        double new_range_ref = ((double)x - (double)bitmap_center) / range_to_pixel_scaling;
+                        double new_range_ref = ((double)x - bitmap_center) / range_to_pixel_scaling;
 
                         if (new_range_ref >= current_range_line)
                         {

@@ -65,7 +65,7 @@ namespace ss_viewer_sharp
                 }
                 for (int v = 0; v < 256 && total > first; v++)
                 {
-                    level[v] = Math.Max(0.0, (double)(cumulative[v] - first) / (double)(total - first));
+                    level[v] = Math.Max(0.0, (double)(cumulative[v] - first) / (total - first));
                 }
             }
 

@@ -572,8 +572,8 @@ namespace ss_viewer_sharp {
 				for (int i = 0; i < ss_data_port.Count; i++) {
 					// Linear scale with truncation. With amp 0..4095, a value of 2048 maps to 127.
 					byte_array[i + offset  + (ping_offset*sidescan_info.samples_max)] = 
-						(byte)((((double)ss_data_port[i] - (double)sidescan_info.amp_min)/
-						((double)(sidescan_info.amp_max) - (double)(sidescan_info.amp_min)))*255.0);
+						(byte)((((double)ss_data_port[i] - sidescan_info.amp_min)/
+						((double)sidescan_info.amp_max - sidescan_info.amp_min))*255.0);
 				}
 			}
 			if (xtf_channel_view == ss_defines.XTF_SSPLOT) {
@@ -585,8 +585,8 @@ namespace ss_viewer_sharp {
 			}
 			for (int i = 0; i < ss_data_stbd.Count; i++) {
 				byte_array[i + offset + (ping_offset*sidescan_info.samples_max)] = 
-					(byte)((((double)ss_data_stbd[i] - (double)sidescan_info.amp_min)/
-					((double)(sidescan_info.amp_max) - (double)(sidescan_info.amp_min)))*255.0);
+					(byte)((((double)ss_data_stbd[i] - sidescan_info.amp_min)/
+					((double)sidescan_info.amp_max - sidescan_info.amp_min))*255.0);
 			}
 		}
 
