@@ -125,19 +125,15 @@ namespace SidescanViewer
             Int32 test_samples = 0;
             Int32 out_index = 0;
             double res = 0.0;
-            double scale_ratio = 1.0;
             for (int i = 0; i < samples; i++)
             {
                 data_before_corrections.Add(ss_data[i]);
                 ss_data[i] = 0;
             }
 
-            res = Math.Sqrt(samples * (double)samples - slant_pixel * (double)slant_pixel);
-            scale_ratio = (samples + 1) / res;
             if (port_channel)
             {
 
-                out_index = samples - 1;
                 for (int i = samples - 1; i >= 0; i--)
                 {
 
@@ -252,7 +248,6 @@ namespace SidescanViewer
             if (port_channel)
             {
 
-                test_samples = samples - 1;
                 for (int i = 0; i < samples; i++)
                 {
                     test_samples = samples - i - 1;
@@ -266,7 +261,6 @@ namespace SidescanViewer
 
             {
 
-                test_samples = 0;
                 for (int i = 0; i < samples; i++)
                 {
 

@@ -273,7 +273,6 @@ namespace ss_viewer_sharp
             double[] par2 = new double[num_bins];
 
             int ping_start1 = -1;
-            int ping_end2 = 0;
             int ping_start2 = -1;
             int ping_end1 = 0;
             int tot_bin = 0;
@@ -301,7 +300,6 @@ namespace ss_viewer_sharp
                         ping_start1 = Convert.ToInt32(words[1]);
                         ping_end1 = Convert.ToInt32(words[2]);
                         ping_start2 = Convert.ToInt32(words[1]);
-                        ping_end2 = Convert.ToInt32(words[2]);
                     }
                     tot_bin = 0;
                 }

@@ -281,8 +281,6 @@ namespace ss_viewer_sharp {
 				BinaryReader	br = new BinaryReader(fs);
 				read_xtf		xtf_read = new read_xtf();
 
-				string	basename = null;
-				file_utilities.get_basename(filename, ref basename);
 				show_file_load_info(do_flag, filename);
 				// A new stats pass clears the view so the channel choice is asked again.
 				if (do_flag == ss_defines.LOAD_STATS) {
@@ -445,7 +443,6 @@ namespace ss_viewer_sharp {
 					sidescan_draw_image.create_bitmap_data(ss_data, pings, samples_out);
 				}
 				show_file_load_info(ss_defines.LOAD_NONE, filename);
-				ss_data = null;
 				return true;
 			}
 			catch (Exception e) {
