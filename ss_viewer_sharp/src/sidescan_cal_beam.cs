@@ -147,7 +147,7 @@ namespace ss_viewer_sharp
             sw = new StreamWriter(just_filename + ".beam");
         }
 
-        public static bool open_beam_file(string filename, ref StreamReader rd_range)
+        public static bool open_beam_file(string filename, ref StreamReader rd)
         {
            
             // Any exception while opening is reported as a missing beam file.
@@ -155,7 +155,7 @@ namespace ss_viewer_sharp
             {
                 string just_filename = "";
                 sidescan_misc.file_utilities.remove_extension(filename, ref just_filename);
-                rd_range = new StreamReader(just_filename + ".beam");
+                rd = new StreamReader(just_filename + ".beam");
             }
             catch
             {

@@ -31,8 +31,8 @@ namespace ss_viewer_sharp
 
 
             // View pixels per bitmap pixel in each axis.
-            double pixel_to_pix_x = (double)sidescan_draw_image.sidescan_image_pbox.Width / (sidescan_draw_image.zoom_box_x2 - sidescan_draw_image.zoom_box_x1);
-            double pixel_to_pix_y = (double)sidescan_draw_image.sidescan_image_pbox.Height / (sidescan_draw_image.zoom_box_y2 - sidescan_draw_image.zoom_box_y1);
+            double bitmap_to_view_x = (double)sidescan_draw_image.sidescan_image_pbox.Width / (sidescan_draw_image.zoom_box_x2 - sidescan_draw_image.zoom_box_x1);
+            double bitmap_to_view_y = (double)sidescan_draw_image.sidescan_image_pbox.Height / (sidescan_draw_image.zoom_box_y2 - sidescan_draw_image.zoom_box_y1);
 
 
             for (int y = sidescan_draw_image.zoom_box_y1; y < sidescan_draw_image.zoom_box_y2; y++)
@@ -52,10 +52,10 @@ namespace ss_viewer_sharp
                     int new_y = y - sidescan_draw_image.zoom_box_y1;
                     int old_y = old_ping - sidescan_draw_image.zoom_box_y1;
 
-                    new_x = (int)(new_x * pixel_to_pix_x);
-                    old_x = (int)(old_x * pixel_to_pix_x);
-                    new_y = (int)(new_y * pixel_to_pix_y);
-                    old_y = (int)(old_y * pixel_to_pix_y);
+                    new_x = (int)(new_x * bitmap_to_view_x);
+                    old_x = (int)(old_x * bitmap_to_view_x);
+                    new_y = (int)(new_y * bitmap_to_view_y);
+                    old_y = (int)(old_y * bitmap_to_view_y);
 
                     gfx.DrawLine(starboard_pen,
                         new Point(new_x, new_y),
@@ -64,8 +64,8 @@ namespace ss_viewer_sharp
                     new_x = center_offset - new_bottom_pick - sidescan_draw_image.zoom_box_x1;
                     old_x = center_offset - old_bottom_pick - sidescan_draw_image.zoom_box_x1;
 
-                    new_x = (int)(new_x * pixel_to_pix_x);
-                    old_x = (int)(old_x * pixel_to_pix_x);
+                    new_x = (int)(new_x * bitmap_to_view_x);
+                    old_x = (int)(old_x * bitmap_to_view_x);
 
                     gfx.DrawLine(port_pen,
                         new Point(new_x, new_y),

@@ -252,7 +252,7 @@ namespace ss_viewer_sharp {
 
 			byte 			record_type = 255;
 
-			bool			do_channel_read;
+			bool			skip_read;
 			bool			is_sonar = false;
 
 			int				pings = 0;
@@ -335,11 +335,11 @@ namespace ss_viewer_sharp {
 				while (br.BaseStream.Position < fs.Length) {
 					if (xtf_read.read_xtf_check_magic(br, ref record_type)) {
 
-						do_channel_read = false;
+						skip_read = false;
 
 						if (do_flag == ss_defines.LOAD_TIME_MAP) {
 							// Time-map passes set skip_read, so sidescan samples are seeked over.
-							do_channel_read = true;
+							skip_read = true;
 						}
 
 						// New lists for each record keep one record's samples from mixing with
@@ -348,7 +348,7 @@ namespace ss_viewer_sharp {
 						ss_data_starboard = new System.Collections.Generic.List<int>();
 	
 						if (!parse_xtf_ping_data(br, xtf_read, record_type,
-								do_channel_read, ref ss_data_port, ref ss_data_starboard,
+								skip_read, ref ss_data_port, ref ss_data_starboard,
 								ref samples_out, ref is_sonar)) {
 							Console.WriteLine("DEV -- failed ping read");
 							// A bad record ends the scan; pings gathered so far are still kept and
@@ -469,7 +469,7 @@ namespace ss_viewer_sharp {
 			int mult = 2;
 			// Horizontal range from slant range and altitude. For example, slant 100 and altitude
 			// 30 gives sqrt(10000 - 900) ≈ 95.39.
-			double a = System.Math.Sqrt((xtf_ping_channel_header.SlantRange *
+			double horizontal_range = System.Math.Sqrt((xtf_ping_channel_header.SlantRange *
 									xtf_ping_channel_header.SlantRange) -
 									(xtf_ping_header.SensorPrimaryAltitude *
 									xtf_ping_header.SensorPrimaryAltitude));
@@ -481,8 +481,8 @@ namespace ss_viewer_sharp {
 				// The amplitude range starts afresh from this file's samples, on whichever side.
 				sidescan_info.amp_min = int.MaxValue;
 				sidescan_info.amp_max = int.MinValue;
-				sidescan_info.range_max = a;
-				sidescan_info.range_min = a;
+				sidescan_info.range_max = horizontal_range;
+				sidescan_info.range_min = horizontal_range;
 				sidescan_info.samples_max = samples_data*mult;
 				sidescan_info.samples_min = samples_data*mult;
 				sidescan_info.time_start = new DateTime(
@@ -501,8 +501,8 @@ namespace ss_viewer_sharp {
 			else {
 				if (samples_data*mult < sidescan_info.samples_min) sidescan_info.samples_min = samples_data*mult;
 				if (samples_data*mult > sidescan_info.samples_max) sidescan_info.samples_max = samples_data*mult;
-				if (a < sidescan_info.range_min) sidescan_info.range_min = a;
-				if (a > sidescan_info.range_max) sidescan_info.range_max = a;
+				if (horizontal_range < sidescan_info.range_min) sidescan_info.range_min = horizontal_range;
+				if (horizontal_range > sidescan_info.range_max) sidescan_info.range_max = horizontal_range;
 				if (xtf_ping_header.SensorYcoordinate > 
 							sidescan_info.max_latitude) 
 						sidescan_info.max_latitude =  xtf_ping_header.SensorYcoordinate;
